@@ -2,7 +2,6 @@
 // SqlClient needs to log in and run LINQ to SQL's queries, and hands each query to an in-memory
 // SQLite database loaded from the .sql script given as argument.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
