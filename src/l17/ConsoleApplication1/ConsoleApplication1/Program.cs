@@ -39,11 +39,8 @@ class Program
         var smallerThan4 = numbers.Where(n => n < 4);
 
         Console.WriteLine("Orignal array with items less than 4");
-        int ctr;
         foreach (int i in smallerThan4)
         {
-            ctr = i;
-
             Console.WriteLine("{0} < 4", i);
         }
 
@@ -53,8 +50,6 @@ class Program
         Console.WriteLine("Results based on differed execution after change number[2] = 7");
         foreach (int i in smallerThan4)
         {
-            ctr = i;
-
             Console.WriteLine("{0} < 4", i);
         }
         numbers = new int[] { 1, 2, 3, 4, 5, 6 };
@@ -66,7 +61,6 @@ class Program
         Console.WriteLine("Results based on immediate execution after change number[2] = 7");
         foreach (int i in smallerThan4_1)
         {
-            ctr = i;
             Console.WriteLine("{0} < 4", i);
         }
     }
