@@ -100,13 +100,13 @@ class Program
         var smallerThan54 = numbers.Where(n_lt_5).Select(math_n);
 
         //can be interpreted by the compiler as the following:
-        System.Linq.Expressions.Expression<Func<int, bool>> where;
-        System.Linq.Expressions.Expression<Func<int, int>> select;
+        Expression<Func<int, bool>> where;
+        Expression<Func<int, int>> select;
         {
-            var n = System.Linq.Expressions.Expression.Parameter(typeof(int), "n");
-            where = System.Linq.Expressions.Expression.Lambda<Func<int, bool>>((System.Linq.Expressions.Expression)System.Linq.Expressions.Expression.LessThan(n, System.Linq.Expressions.Expression.Constant(5, typeof(int))), new System.Linq.Expressions.ParameterExpression[] { n });
-            n = System.Linq.Expressions.Expression.Parameter(typeof(int), "n");
-            select = System.Linq.Expressions.Expression.Lambda<Func<int, int>>(n, new System.Linq.Expressions.ParameterExpression[] { n });
+            var n = Expression.Parameter(typeof(int), "n");
+            where = Expression.Lambda<Func<int, bool>>(Expression.LessThan(n, Expression.Constant(5, typeof(int))), new ParameterExpression[] { n });
+            n = Expression.Parameter(typeof(int), "n");
+            select = Expression.Lambda<Func<int, int>>(n, new ParameterExpression[] { n });
         }
         var smallerThan54_2 = numbers.Where(n_lt_5).Select(math_n);
 
