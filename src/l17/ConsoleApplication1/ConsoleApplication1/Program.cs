@@ -156,11 +156,11 @@ class Program
 
     public static void DelayedExceptions()
     {
-        string[] highSchoolCourses = { "Resharper", "is", "great" };
+        string[] words = { "Resharper", "is", "great" };
         //Exception should be thrown here / when evaluating navigation / or projection property and inside.
         var test =
-            from course in highSchoolCourses
-            select course.Substring(0, 5);
+            from word in words
+            select word.Substring(0, 5);
 
         foreach (string s in test)
             Console.WriteLine(s);
@@ -261,7 +261,7 @@ class Program
 
     public static void DefaultIfEmptyExample()
     {
-        var books = new string[]{
+        var fruits = new string[]{
           "Apple",
           "pear",
           "grapes",
@@ -269,14 +269,14 @@ class Program
         };
 
 
-        var test = (from book in books where book.Equals("Banana") select book).First();
+        var test = (from fruit in fruits where fruit.Equals("Banana") select fruit).First();
 
         Console.WriteLine(test);
     }
 
     public static void DefaultIfEmptyExample1()
     {
-        var books = new string[]{
+        var fruits = new string[]{
           "Apple",
           "pear",
           "grapes",
@@ -284,7 +284,7 @@ class Program
         };
 
         var test =
-          (from book in books where book.Equals("Banana") select book).DefaultIfEmpty("Not Found").First();
+          (from fruit in fruits where fruit.Equals("Banana") select fruit).DefaultIfEmpty("Not Found").First();
 
         Console.WriteLine(test);
     }
